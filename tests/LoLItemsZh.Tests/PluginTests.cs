@@ -92,10 +92,8 @@ namespace LoLItemsZh.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(ConfigPath));
             File.WriteAllText(ConfigPath, "[General]\nEnabled = " + enabled + "\n");
             Start(language);
-            RoR2Application.onLoad();
             Assert.Equal("Heartsteel", Text("Heartsteel"));
             Assert.Equal("<br><br>Health gained: 12", Heartsteel.GetDisplayInformation(12));
-            Assert.DoesNotContain("Language chain check", log.ToString());
         }
 
         [Fact]

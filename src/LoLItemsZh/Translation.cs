@@ -15,9 +15,9 @@ namespace LoLItemsZh
         internal readonly Regex Pattern;
         internal readonly bool Dynamic;
 
-        public Entry(string owner, string token, string english, string chinese)
+        public Entry(string className, string token, string english, string chinese)
         {
-            ClassName = owner;
+            ClassName = className;
             Token = token;
             English = english;
             Chinese = chinese;
@@ -68,11 +68,11 @@ namespace LoLItemsZh
                 return original == entry.English ? entry.Chinese : original;
             var match = entry.Pattern.Match(original);
             if (!match.Success) return original;
-            var results = Placeholder.Replace(entry.Chinese, value => match.Groups["v" + value.Groups[1].Value].Value);
+            var result = Placeholder.Replace(entry.Chinese, value => match.Groups["v" + value.Groups[1].Value].Value);
             var originalTags = Tags.Matches(original).Cast<Match>().Select(m => m.Value).OrderBy(x => x, StringComparer.Ordinal);
-            if (!originalTags.SequenceEqual(Tags.Matches(results).Cast<Match>().Select(m => m.Value).OrderBy(x => x, StringComparer.Ordinal))) return original;
+            if (!originalTags.SequenceEqual(Tags.Matches(result).Cast<Match>().Select(m => m.Value).OrderBy(x => x, StringComparer.Ordinal))) return original;
             var originalNumbers = Numbers.Matches(original).Cast<Match>().Select(m => m.Value).OrderBy(x => x, StringComparer.Ordinal);
-            return originalNumbers.SequenceEqual(Numbers.Matches(results).Cast<Match>().Select(m => m.Value).OrderBy(x => x, StringComparer.Ordinal)) ? results : original;
+            return originalNumbers.SequenceEqual(Numbers.Matches(result).Cast<Match>().Select(m => m.Value).OrderBy(x => x, StringComparer.Ordinal)) ? result : original;
         }
 
         public static bool IsStatsLiteral(string text) => !string.IsNullOrEmpty(text) && text.Contains("<br>") && Labels.Any(pair => text.Contains(pair.Key));

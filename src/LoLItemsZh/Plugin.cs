@@ -101,24 +101,24 @@ namespace LoLItemsZh
                 " active tokens display Chinese; Heartsteel=" + RoR2.Language.currentLanguage.GetLocalizedStringByToken("Heartsteel"));
         }
 
-        static void LanguagePostfix(RoR2.Language __instance, string __0, ref string __result)
+        static void LanguagePostfix(RoR2.Language language, string token, ref string result)
         {
-            if (!Chinese || __instance == null || __instance.name != "zh-CN" || !instance.activeTokens.Contains(__0)) return;
+            if (!Chinese || language == null || language.name != "zh-CN" || !instance.activeTokens.Contains(token)) return;
             try
             {
-                string english = RoR2.Language.english != null && RoR2.Language.english != __instance
-                    ? RoR2.Language.english.GetLocalizedStringByToken(__0) : __result;
+                string english = RoR2.Language.english != null && RoR2.Language.english != language
+                    ? RoR2.Language.english.GetLocalizedStringByToken(token) : result;
                 if (string.IsNullOrEmpty(english)) return;
-                string translated = Translation.Translate(__0, english);
-                if (translated != english) __result = translated;
-                if (translated == english && !Regex.IsMatch(english, @"[\u3400-\u9fff]") && english != __0 &&
-                    instance.warned.Count < 100 && instance.warned.Add(__0))
-                    instance.Logger.LogWarning("Unrecognized English text retained for token " + __0 +
+                string translated = Translation.Translate(token, english);
+                if (translated != english) result = translated;
+                if (translated == english && !Regex.IsMatch(english, @"[\u3400-\u9fff]") && english != token &&
+                    instance.warned.Count < 100 && instance.warned.Add(token))
+                    instance.Logger.LogWarning("Unrecognized English text retained for token " + token +
                         ". This mod may require an update for that LoLItems version.");
             }
             catch (Exception ex)
             {
-                if (instance.warned.Add(__0)) instance.Logger.LogWarning("Translation skipped for " + __0 + ": " + ex.Message);
+                if (instance.warned.Add(token)) instance.Logger.LogWarning("Translation skipped for " + token + ": " + ex.Message);
             }
         }
 
